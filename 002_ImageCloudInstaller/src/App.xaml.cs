@@ -1,0 +1,8 @@
+using System.Windows;
+
+namespace ImageCloudInstaller
+{
+    public partial class App : Application
+    {
+    }
+}
