@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using VisWpf.ImageInfo;
 using VisWpf.MDS;
 using VisWpf.MDS.Transportation;
-using MDS;
 
 
 namespace VisWpf.Algorithm

@@ -2,7 +2,6 @@ using System;
 using System.Windows.Media.Imaging;
 using VisWpf.Clustering.Signatures;
 using VisWpf.Utils.ImageUtils;
-using VisWpf.Utils.ComputationUtils;
 using System.Runtime.Serialization;
 
 

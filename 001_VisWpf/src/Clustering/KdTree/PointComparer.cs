@@ -32,7 +32,7 @@ namespace VisWpf.Clustering.KdTree
             switch (splittingPlaneType)
             {
                 //compare points along L*
-                case SplittingPlaneType.LPlane:
+                case SplittingPlaneType.L:
                     if (x.Coordinates[0] < y.Coordinates[0])
                     {
                         return -1;
