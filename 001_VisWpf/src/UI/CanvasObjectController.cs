@@ -110,8 +110,8 @@ namespace VisWpf.UI
 
 
         /// <summary>
-        /// imageInfos and imagePositions are matched by index; a picture that fails to load is
-        /// skipped, which moves later images onto the wrong positions.
+        /// imageInfos and imagePositions are matched by index; a picture that fails to load keeps
+        /// its place, without a Source.
         /// </summary>
         public void CreateNavigatorImages(IList<ImageInfoContainer> imageInfos, List<Vector> imagePositions)
         {  
@@ -136,46 +136,47 @@ namespace VisWpf.UI
                     {
                         srcImage = new BitmapImage(imageInfos[i].ImageUri);
                     }
+                    // A picture that fails to load keeps its place, Tag and transforms, only without
+                    // a Source.
                     if (srcImage != null)
                     {
-
                         //Shrink image
                         image.Source = ImUtils.ScaleToSize((int)navigatorImageWidth, (int)navigatorImageHeight, srcImage);
-
-                        image.Width = (int)navigatorImageWidth;
-                        image.Height = (int)navigatorImageHeight;
-                        // The Uri in Tag is the key that redrawCanvas uses to find the image
-                        // again, and that the enlarged view uses to reload it.
-                        image.Tag = imageInfos[i].ImageUri;
-
-                        //Stores the clicked point on this picture
-                        image.MouseUp += navigatorImageClicked;
-                        // Each image goes into both lists, so the full set and the current set
-                        // begin the same.
-                        allImages.Add(image);
-                        displayedImages.Add(image);
-
-                        // Add our TransformGroup object.
-                        TransformGroup group = new TransformGroup();
-
-                        // Add a TranslateTransform object.
-                        group.Children.Add(new TranslateTransform());
-
-                        // Add a RotateTransform object.
-                        group.Children.Add(new RotateTransform());
-
-                        // Add a second TranslateTransform object.
-                        group.Children.Add(new TranslateTransform());
-
-                        // Set the RenderTransform property value on the image control.
-                        image.RenderTransform = group;
-
-                        //Add new image to canvas
-                        navigatorCanvas.Children.Add(image);
-
-                        //COLLECT
-                        GC.Collect();
                     }
+
+                    image.Width = (int)navigatorImageWidth;
+                    image.Height = (int)navigatorImageHeight;
+                    // The Uri in Tag is the key that redrawCanvas uses to find the image
+                    // again, and that the enlarged view uses to reload it.
+                    image.Tag = imageInfos[i].ImageUri;
+
+                    //Stores the clicked point on this picture
+                    image.MouseUp += navigatorImageClicked;
+                    // Each image goes into both lists, so the full set and the current set
+                    // begin the same.
+                    allImages.Add(image);
+                    displayedImages.Add(image);
+
+                    // Add our TransformGroup object.
+                    TransformGroup group = new TransformGroup();
+
+                    // Add a TranslateTransform object.
+                    group.Children.Add(new TranslateTransform());
+
+                    // Add a RotateTransform object.
+                    group.Children.Add(new RotateTransform());
+
+                    // Add a second TranslateTransform object.
+                    group.Children.Add(new TranslateTransform());
+
+                    // Set the RenderTransform property value on the image control.
+                    image.RenderTransform = group;
+
+                    //Add new image to canvas
+                    navigatorCanvas.Children.Add(image);
+
+                    //COLLECT
+                    GC.Collect();
                 }
                 catch (OutOfMemoryException)
                 {
@@ -500,7 +501,6 @@ namespace VisWpf.UI
                 IEnumerable<Slider> query = navigatorCanvas.Children.OfType<Slider>();
                 if (QueryEvent != null)
                 {
-                    // This throws if the canvas contains no Slider.
                     QueryEvent(img, new QueryEventArgs(query.ElementAt(0).Value));
                 }
             }
