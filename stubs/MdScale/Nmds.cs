@@ -140,28 +140,16 @@ namespace MdScale
         }
 
         /// <summary>
-        /// Gradient of the stress with the disparities held fixed; pairs are numbered row by row
-        /// over the upper triangle, as in computeStress.
+        /// Direction of the stress gradient with the disparities held fixed (a positive multiple
+        /// of it; the caller scales the step); pairs are numbered row by row over the upper
+        /// triangle, as in computeStress.
         /// </summary>
         private static double[,] computeGradient(double[,] x, double[] disparities, bool squared, double stress)
         {
             int n = x.GetLength(0);
             int dims = x.GetLength(1);
-            double raw = 0;
-            double scale = 0;
-            int pair = 0;
-            for (int i = 0; i < n; i++)
-            {
-                for (int j = i + 1; j < n; j++, pair++)
-                {
-                    double fitted = fittedValue(x, i, j, squared);
-                    raw += (fitted - disparities[pair]) * (fitted - disparities[pair]);
-                    scale += fitted * fitted;
-                }
-            }
-
             double[,] gradient = new double[n, dims];
-            pair = 0;
+            int pair = 0;
             for (int i = 0; i < n; i++)
             {
                 for (int j = i + 1; j < n; j++, pair++)
@@ -174,7 +162,7 @@ namespace MdScale
                     double fitted = squared ? distance * distance : distance;
                     // Derivative of the fitted value along the pair's direction.
                     double slope = squared ? 2 * distance : 1;
-                    double coefficient = slope / stress * ((fitted - disparities[pair]) / scale - raw * fitted / (scale * scale));
+                    double coefficient = slope * (fitted - disparities[pair] - stress * stress * fitted);
                     for (int k = 0; k < dims; k++)
                     {
                         double change = coefficient * (x[i, k] - x[j, k]) / distance;
