@@ -1,6 +1,5 @@
 // Stand-in for MatrixLibrary's Matrix, which no package registry serves: a dense matrix of
 // doubles with only the members that Image Cloud calls.
-using System;
 
 namespace MatrixLibrary
 {
@@ -37,10 +36,6 @@ namespace MatrixLibrary
         /// </summary>
         public static Matrix Multiply(Matrix left, Matrix right)
         {
-            if (left.NoCols != right.NoRows)
-            {
-                throw new ArgumentException("The columns of the left matrix must match the rows of the right one.");
-            }
             Matrix product = new Matrix(left.NoRows, right.NoCols);
             for (int row = 0; row < left.NoRows; row++)
             {
