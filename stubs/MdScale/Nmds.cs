@@ -58,8 +58,9 @@ namespace MdScale
             bool squared = criterion == "sstress";
 
             double[,] x = classicalScaling(d, (int)dimensions);
+            List<int[]> pairs = orderPairs(d);
             double[] disparities;
-            double stress = computeStress(d, x, squared, out disparities);
+            double stress = computeStress(pairs, x, squared, out disparities);
             // Step length relative to the size of the configuration; grows after a success and
             // halves after a failure.
             double step = 0.1;
@@ -81,7 +82,7 @@ namespace MdScale
                     }
                 }
                 double[] candidateDisparities;
-                double candidateStress = computeStress(d, candidate, squared, out candidateDisparities);
+                double candidateStress = computeStress(pairs, candidate, squared, out candidateDisparities);
                 if (candidateStress < stress)
                 {
                     bool converged = stress - candidateStress < tolFun;
@@ -103,10 +104,10 @@ namespace MdScale
         }
 
         /// <summary>
-        /// Normalised stress-1 of the distances (squared distances for sstress) against their
-        /// disparities, the monotone regression of the distances on the order of d.
+        /// The pairs i &lt; j as { i, j, number }, numbered row by row over the upper triangle and
+        /// ordered by their dissimilarity.
         /// </summary>
-        private static double computeStress(double[,] d, double[,] x, bool squared, out double[] disparities)
+        private static List<int[]> orderPairs(double[,] d)
         {
             int n = d.GetLength(0);
             List<int[]> pairs = new List<int[]>();
@@ -119,7 +120,15 @@ namespace MdScale
             }
             // Ties in d keep the pairs' own order, so the regression is deterministic.
             pairs.Sort((p, q) => d[p[0], p[1]] != d[q[0], q[1]] ? d[p[0], p[1]].CompareTo(d[q[0], q[1]]) : p[2].CompareTo(q[2]));
+            return pairs;
+        }
 
+        /// <summary>
+        /// Normalised stress-1 of the distances (squared distances for sstress) against their
+        /// disparities, the monotone regression of the distances on the pairs' order.
+        /// </summary>
+        private static double computeStress(List<int[]> pairs, double[,] x, bool squared, out double[] disparities)
+        {
             double[] fitted = new double[pairs.Count];
             for (int k = 0; k < pairs.Count; k++)
             {
@@ -142,7 +151,7 @@ namespace MdScale
         /// <summary>
         /// Direction of the stress gradient with the disparities held fixed (a positive multiple
         /// of it; the caller scales the step); pairs are numbered row by row over the upper
-        /// triangle, as in computeStress.
+        /// triangle, as in orderPairs.
         /// </summary>
         private static double[,] computeGradient(double[,] x, double[] disparities, bool squared, double stress)
         {
