@@ -8,7 +8,9 @@ using System.Windows.Controls;
 using VisWpf.ImageInfo;
 using VisWpf.UI;
 using VisWpf.UI.Workers;
+using System.Runtime.Serialization;
 using System.Runtime.Serialization.Formatters.Binary;
+using VisWpf.Clustering.Signatures;
 using System.Windows.Media.Animation;
 
 using Microsoft.Win32;
@@ -414,12 +416,23 @@ namespace VisWpf
             // Process open file dialog box results 
             if (result.HasValue && result.Value)
             {
-                Stream s = dlg.OpenFile();
-
-               
-                BinaryFormatter formatter = new BinaryFormatter();
-                List<ImageInfoContainer> loaded = (List<ImageInfoContainer>)formatter.Deserialize(s);
-                s.Close();
+                List<ImageInfoContainer> loaded;
+                // The stream is closed whether or not the file reads, and a file that is no
+                // signature list, or names other types, is refused with a message.
+                try
+                {
+                    using (Stream s = dlg.OpenFile())
+                    {
+                        BinaryFormatter formatter = new BinaryFormatter();
+                        formatter.Binder = new SignatureFileBinder();
+                        loaded = (List<ImageInfoContainer>)formatter.Deserialize(s);
+                    }
+                }
+                catch (Exception ex)
+                {
+                    MessageBox.Show("Could not load the signatures: " + ex.Message);
+                    return;
+                }
                 this.lbxLoadedImages.Items.Clear();
 
                 foreach (ImageInfoContainer iic in loaded)
@@ -460,6 +473,22 @@ namespace VisWpf
             HelpWindow hw = new HelpWindow();
             hw.Owner = this;
             hw.ShowDialog();
+        }
+    }
+
+    /// <summary>
+    /// Lets a signature file bring back only the types that SaveSignatures writes into it.
+    /// </summary>
+    internal class SignatureFileBinder : SerializationBinder
+    {
+        private static readonly Type[] allowedTypes = { typeof(List<ImageInfoContainer>), typeof(ImageInfoContainer), typeof(Uri), typeof(Signature), typeof(List<SignaturePart>), typeof(SignaturePart) };
+
+        public override Type BindToType(string assemblyName, string typeName)
+        {
+            Type type = Array.Find(allowedTypes, t => t.FullName == typeName);
+            if (type == null)
+                throw new SerializationException("Not a signature file, it holds " + typeName);
+            return type;
         }
     }
 }

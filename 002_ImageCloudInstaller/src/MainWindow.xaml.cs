@@ -13,14 +13,14 @@ namespace ImageCloudInstaller
     class InteropClass
     {
         [DllImport("kernel32")]
-        private static extern int LoadLibrary(string lpLibFileName);
+        private static extern IntPtr LoadLibrary(string lpLibFileName);
         [DllImport("kernel32")]
-        private static extern bool FreeLibrary(int hLibModule);
+        private static extern bool FreeLibrary(IntPtr hLibModule);
 
-        public int LoadLib(string lpLibFileName){
+        public IntPtr LoadLib(string lpLibFileName){
             return LoadLibrary(lpLibFileName);
         }
-        public bool FreeLib(int hLibModule){
+        public bool FreeLib(IntPtr hLibModule){
             return FreeLibrary(hLibModule);
         }
     }
@@ -43,14 +43,12 @@ namespace ImageCloudInstaller
             ioClass = new InteropClass();
             // The runtime counts as installed when this DLL can be loaded from the normal search
             // path; the module is released straight away.
-            IntPtr h = (IntPtr)ioClass.LoadLib("mclmcrrt713.dll");
+            IntPtr h = ioClass.LoadLib("mclmcrrt713.dll");
 
             //if file has loaded
             if (h != (IntPtr)0)
             {
-                // The handle is passed through as int, which holds it only while the address fits
-                // in 32 bits.
-                ioClass.FreeLib((int)h);
+                ioClass.FreeLib(h);
                 return true;
             }
             return false;

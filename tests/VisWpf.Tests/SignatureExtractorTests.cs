@@ -1,5 +1,7 @@
 using System.Linq;
 using VisWpf.Clustering;
+using VisWpf.Clustering.KdTree;
+using VisWpf.Clustering.KdTree.PointTypes;
 using VisWpf.Clustering.Signatures;
 using Xunit;
 
@@ -32,6 +34,20 @@ namespace VisWpf.Tests
             AssertLab(blueLab, signature.SignatureParts[1].SignatureCentroid);
             Assert.Equal(4, merged.TotalWeight);
             Assert.True(merged.SignatureParts.Count <= signature.SignatureParts.Count);
+        }
+
+        [Fact]
+        public void PointComparerOrdersAlongItsAxisAndCallsEqualCoordinatesEqual()
+        {
+            StandardPoint low = new StandardPoint(new double[] { 10, 50, -20 });
+            StandardPoint high = new StandardPoint(new double[] { 10, 60, -20 });
+            PointComparer comparer = new PointComparer { SplittingPlaneType = SplittingPlaneType.a };
+
+            Assert.Equal(-1, comparer.Compare(low, high));
+            Assert.Equal(1, comparer.Compare(high, low));
+            Assert.Equal(0, comparer.Compare(low, low));
+            comparer.SplittingPlaneType = SplittingPlaneType.L;
+            Assert.Equal(0, comparer.Compare(low, high));
         }
 
         private static void AssertLab(double[] expected, double[] actual)

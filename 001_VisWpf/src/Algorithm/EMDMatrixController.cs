@@ -57,7 +57,8 @@ namespace VisWpf.Algorithm
         public void computeInitialImagePositions(IList<ImageInfoContainer> imageInfos)
         {
             allImages.Clear();
-            allImages = imageInfos;
+            // A copy, so that clearing it on the next call leaves the caller's list alone.
+            allImages = new List<ImageInfoContainer>(imageInfos);
 
             originalEMDMatrix = ComputeEMDMatrix(imageInfos);
             // Sizes the copy from the original's bounds, e.g. upper bounds 4 and 4 give a 5 x 5

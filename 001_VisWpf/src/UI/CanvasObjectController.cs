@@ -292,9 +292,14 @@ namespace VisWpf.UI
             Image imgTmp;
             foreach (ImageInfoContainer iCont in qResult.ImageInfos)
             {
-                // Matched by Uri equality against Tag; if there is no match Find returns null and
-                // null is added.
+                // Matched by Uri equality against Tag; an image without a thumbnail is left out,
+                // together with its position.
                 imgTmp = allImages.Find(x => (x.Tag as Uri) == iCont.ImageUri);
+                if (imgTmp == null)
+                {
+                    qResult.ImagePositions.RemoveAt(displayedImages.Count);
+                    continue;
+                }
                 displayedImages.Add(imgTmp);
                 this.navigatorCanvas.Children.Add(imgTmp);
             }
@@ -532,6 +537,11 @@ namespace VisWpf.UI
                 {
                     resizedImage.Source = ImUtils.GetImageViaWeb(srcUri);
                 }
+                // A web picture that fails to load again is not enlarged.
+                if (resizedImage.Source == null)
+                {
+                    return;
+                }
                 resizedImage.ToolTip = img.Tag;
 
                 b.Child = resizedImage;
@@ -650,16 +660,16 @@ namespace VisWpf.UI
             //Open url
             else if (mouseArgs.LeftButton == MouseButtonState.Pressed)
             {
-                // This depends on UriSource, which both loading paths set.
-                if (((maximizedImage.Source as BitmapImage).UriSource).IsFile)
+                // The ToolTip holds the thumbnail's Uri, set in navigatorImageClicked.
+                if ((maximizedImage.ToolTip as Uri).IsFile)
                 {
                     //On the local disc
-                    Process.Start((maximizedImage.Source as BitmapImage).UriSource.LocalPath);
+                    Process.Start((maximizedImage.ToolTip as Uri).LocalPath);
                 }
                 else
                 {
                     //Online !
-                    Process.Start("iexplore.exe", (maximizedImage.Source as BitmapImage).UriSource.AbsoluteUri);
+                    Process.Start("iexplore.exe", (maximizedImage.ToolTip as Uri).AbsoluteUri);
                 }
             }
         }

@@ -16,10 +16,14 @@ namespace VisWpf.UI
         /// </summary>
         public double DistanceScale { get; set; }
         /// <summary>
-        /// Never assigned in this class, so RotateImage animates toward 0 unless the field is set
-        /// elsewhere.
+        /// The angle, in degrees, that RotateImage turns the images to.
         /// </summary>
         private double rotationAngle;
+        public double RotationAngle
+        {
+            get { return rotationAngle; }
+            set { rotationAngle = value; }
+        }
         /// <summary>
         /// Vector, which points out to the medion of the image canvas.
         /// </summary>

@@ -39,7 +39,7 @@ namespace VisWpf.Clustering.KdTree
                     }
                     else
                     {
-                        return 1;
+                        return x.Coordinates[0] > y.Coordinates[0] ? 1 : 0;
                     }
 
                 //compare points along a*
@@ -50,7 +50,7 @@ namespace VisWpf.Clustering.KdTree
                     }
                     else
                     {
-                        return 1;
+                        return x.Coordinates[1] > y.Coordinates[1] ? 1 : 0;
                     }
 
                 //compare points along b*
@@ -62,7 +62,7 @@ namespace VisWpf.Clustering.KdTree
                     }
                     else
                     {
-                        return 1;
+                        return x.Coordinates[2] > y.Coordinates[2] ? 1 : 0;
                     }
 
             }

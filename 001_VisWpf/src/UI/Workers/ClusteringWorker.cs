@@ -86,6 +86,10 @@ namespace VisWpf.UI.Workers
             {
                 appendInfoMessage("Clustering Aborted !");
             }
+            else if (e.Error != null)
+            {
+                appendInfoMessage("Clustering Failed ! " + e.Error.Message);
+            }
             else
             {
                 appendInfoMessage("Clustering Complete !");
@@ -152,6 +156,7 @@ namespace VisWpf.UI.Workers
             catch (System.IO.IOException ioex)
             {
                 Debugger.Log(0, "IO", ioex.Message);
+                parentWindow.Dispatcher.Invoke(appendInfoMessage, "Could not read " + uri.AbsolutePath + " : " + ioex.Message + " Ignoring ...");
             }
 
         }

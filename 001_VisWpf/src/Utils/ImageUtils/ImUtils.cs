@@ -146,9 +146,8 @@ namespace VisWpf.Utils.ImageUtils
                         returnImg.BeginInit();
                         returnImg.StreamSource = stream;
                         returnImg.CacheOption = System.Windows.Media.Imaging.BitmapCacheOption.OnLoad;
-                        // UriSource is kept so callers can read the address back from the image
-                        // later, for example to open it.
-                        returnImg.UriSource = uri;
+                        // No UriSource: a BitmapImage that has one ignores StreamSource and
+                        // fetches the address again.
                         returnImg.EndInit();
                         // OnLoad decodes the whole stream during EndInit, so the stream can be
                         // closed right away.
