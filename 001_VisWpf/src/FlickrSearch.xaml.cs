@@ -119,13 +119,13 @@ namespace VisWpf
 
             foreach (Photo p in searchResults)
             {
-                BitmapImage bi3 = new BitmapImage(new Uri(p.LargeUrl));
+                BitmapImage bi = new BitmapImage(new Uri(p.LargeUrl));
                 Image image = new Image();
                 // The tooltip is built eagerly, so with place info checked each photo costs one
                 // extra service call before it is shown.
                 image.ToolTip = CreatePhotoToolTip(p);
                 image.MouseDown += new MouseButtonEventHandler(imageMouseDown);
-                image.Source = bi3;
+                image.Source = bi;
                 AddImageToGrid(image);
             }
 

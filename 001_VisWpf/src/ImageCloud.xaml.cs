@@ -203,9 +203,9 @@ namespace VisWpf
                 MessageBox.Show("Please import some Images first !", "", MessageBoxButton.OK, MessageBoxImage.Asterisk);
                 mainTabControl.SelectedItem = imageClustering;
 
-                Storyboard sb10d = (Storyboard)FindResource("Sb1");
-                sb10d.Pause();
-                sb10d.Seek(this, (TimeSpan)sb10d.BeginTime, TimeSeekOrigin.BeginTime);
+                Storyboard sb1 = (Storyboard)FindResource("Sb1");
+                sb1.Pause();
+                sb1.Seek(this, (TimeSpan)sb1.BeginTime, TimeSeekOrigin.BeginTime);
 
                 return;
             }
@@ -218,9 +218,9 @@ namespace VisWpf
             }
             else
             {
-                Storyboard sb10d = (Storyboard)FindResource("Sb1");
-                sb10d.Pause();
-                sb10d.Seek(TimeSpan.Zero);
+                Storyboard sb1 = (Storyboard)FindResource("Sb1");
+                sb1.Pause();
+                sb1.Seek(TimeSpan.Zero);
             }
 
         }

@@ -22,9 +22,9 @@ namespace VisWpf.Algorithm
         public double AverageDistance { get { return averageDistance; } }
         public double[,] EMDMatrix { get { return currentEMDMatrix; } }
 
-        public EMDMatrixController(IObserver<string> emdc, IList<ImageInfoContainer> images)
+        public EMDMatrixController(IObserver<string> observer, IList<ImageInfoContainer> images)
         {
-            observer = emdc;
+            this.observer = observer;
             computeInitialImagePositions(images);
         }
 

@@ -91,11 +91,11 @@ namespace VisWpf.UI
         public void RotateImage(Image image)
         {
             TransformGroup transformGroup = image.RenderTransform as TransformGroup;
-            RotateTransform rotationAngle = transformGroup.Children[1] as RotateTransform;
+            RotateTransform oldRotationTransform = transformGroup.Children[1] as RotateTransform;
             RotateTransform newRotationTransform =
-                new RotateTransform(rotationAngle.Angle, canvasCenterOffset.X, canvasCenterOffset.Y);
+                new RotateTransform(oldRotationTransform.Angle, canvasCenterOffset.X, canvasCenterOffset.Y);
             DoubleAnimation angleAnimation =
-    new DoubleAnimation(rotationAngle.Angle, this.rotationAngle, new Duration(new System.TimeSpan(0, 0, 0, 0, 500)));
+    new DoubleAnimation(oldRotationTransform.Angle, rotationAngle, new Duration(new System.TimeSpan(0, 0, 0, 0, 500)));
             transformGroup.Children[1] = newRotationTransform;
             newRotationTransform.BeginAnimation(RotateTransform.AngleProperty, angleAnimation);
         }

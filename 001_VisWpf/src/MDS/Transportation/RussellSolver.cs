@@ -24,7 +24,7 @@ namespace VisWpf.MDS.Transportation
                 int minj = -1;
                 // Starting just above zero means only a negative reduced cost can select a cell;
                 // if none does, mini and minj stay -1.
-                double summandMax = 0.0001;
+                double minReducedCost = 0.0001;
 
                 for (int i = 0; i < CostMatrix.NoRows; i++)
                 {
@@ -32,10 +32,10 @@ namespace VisWpf.MDS.Transportation
                     {
                         if (!(eliminatedRows[i] || eliminatedColumns[j]))
                         {
-                            double currMax = CostMatrix[i, j] - uiVector[i, 0] - viVector[j, 0];
-                            if (currMax < summandMax)
+                            double reducedCost = CostMatrix[i, j] - uiVector[i, 0] - viVector[j, 0];
+                            if (reducedCost < minReducedCost)
                             {
-                                summandMax = currMax;
+                                minReducedCost = reducedCost;
                                 mini = i;
                                 minj = j;
                             }

@@ -130,9 +130,9 @@ namespace VisWpf.UI.Workers
                     {
                         // Stride in bytes, rounded up to whole bytes; for 320 pixels at 32 bpp it
                         // is (10240 + 7) / 8 = 1280.
-                        int bitariKScale = (bs.PixelWidth * bs.Format.BitsPerPixel + 7) / 8;
-                        byte[] bytes = new byte[bs.PixelHeight * bitariKScale];
-                        bs.CopyPixels(bytes, bitariKScale, 0);
+                        int stride = (bs.PixelWidth * bs.Format.BitsPerPixel + 7) / 8;
+                        byte[] bytes = new byte[bs.PixelHeight * stride];
+                        bs.CopyPixels(bytes, stride, 0);
                         stopwatch.Reset();
                         stopwatch.Start();
                         Signature signature = extractor.ExtractSignatureFromSRGBImage(bytes);

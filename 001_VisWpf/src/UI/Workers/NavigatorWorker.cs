@@ -111,10 +111,10 @@ namespace VisWpf.UI.Workers
             Action <List<Vector>> action = mainWindow.InvokeNavigatorImageCreation;
 
             //Inform the Canvas Controller about the avarage distanc to compute the slider range
-            Action<double> sectAction = canvasController.SetSliderValue;
+            Action<double> sliderAction = canvasController.SetSliderValue;
             // The slider range must be set before images are created, hence this Invoke precedes
             // the creation one.
-            mainWindow.Dispatcher.Invoke(sectAction, this.emdController.AverageDistance);
+            mainWindow.Dispatcher.Invoke(sliderAction, this.emdController.AverageDistance);
 
             mainWindow.Dispatcher.Invoke(action, initialPositions);
         }

@@ -183,7 +183,7 @@ namespace VisWpf.Utils.ColorConversion
         }
 
         /**
-         * This method is part of the reversibru transformation from XYZ to Lab Color Space
+         * This method is part of the reversible transformation from XYZ to Lab Color Space
          */
         private double toLabFunction(double coord)
         {
