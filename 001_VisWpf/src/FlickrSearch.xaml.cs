@@ -200,7 +200,7 @@ namespace VisWpf
 
             if (b.BorderBrush == null)
             {
-                b.BorderBrush = new SolidColorBrush(Color.FromArgb((byte)255, (byte)255, (byte)0x00, (byte)0x84));
+                b.BorderBrush = new SolidColorBrush(Color.FromArgb(255, 255, 0x00, 0x84));
             }
             else
             {

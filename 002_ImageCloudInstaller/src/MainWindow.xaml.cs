@@ -46,7 +46,7 @@ namespace ImageCloudInstaller
             IntPtr h = ioClass.LoadLib("mclmcrrt713.dll");
 
             //if file has loaded
-            if (h != (IntPtr)0)
+            if (h != IntPtr.Zero)
             {
                 ioClass.FreeLib(h);
                 return true;

@@ -144,8 +144,8 @@ namespace VisWpf.UI
                         image.Source = ImUtils.ScaleToSize((int)navigatorImageWidth, (int)navigatorImageHeight, srcImage);
                     }
 
-                    image.Width = (int)navigatorImageWidth;
-                    image.Height = (int)navigatorImageHeight;
+                    image.Width = navigatorImageWidth;
+                    image.Height = navigatorImageHeight;
                     // The Uri in Tag is the key that redrawCanvas uses to find the image
                     // again, and that the enlarged view uses to reload it.
                     image.Tag = imageInfos[i].ImageUri;
@@ -606,7 +606,7 @@ namespace VisWpf.UI
         private void fadeOutAnimationCompleted(object sender, EventArgs e)
         {
             //Get orginal parent
-            Border parentContainer = (Border)(object)Storyboard.GetTarget((sender as AnimationClock).Timeline);
+            Border parentContainer = (Border)Storyboard.GetTarget((sender as AnimationClock).Timeline);
 
             // The Border is taken off the canvas only after the fade-out has finished.
             navigatorCanvas.Children.Remove(parentContainer);
@@ -615,7 +615,7 @@ namespace VisWpf.UI
         private void fadeInAnimationCompleted(object sender, EventArgs e)
         {
             //Get orginal parent
-            Border parentContainer = (Border)(object)Storyboard.GetTarget((sender as AnimationClock).Timeline);
+            Border parentContainer = (Border)Storyboard.GetTarget((sender as AnimationClock).Timeline);
             (parentContainer.Child as Image).MouseDown += maximizedImageClicked;
         }
 

@@ -68,7 +68,7 @@ namespace VisWpf.Clustering.KdTree
                 root.Center[0] = (currentMax[0] + currentMin[0]) / 2;
                 root.Center[1] = (currentMax[1] + currentMin[1]) / 2;
                 root.Center[2] = (currentMax[2] + currentMin[2]) / 2;
-                root.PlaneType = (SplittingPlaneType)current;
+                root.PlaneType = current;
 
                 root.LeftChild = CreateKDTree<T>(currentMin, leftSubCellMax, depth + 1);
                 root.RightChild = CreateKDTree<T>(rightSubCellMin, currentMax, depth + 1);

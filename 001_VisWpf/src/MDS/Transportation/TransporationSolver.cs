@@ -117,8 +117,7 @@ namespace VisWpf.MDS.Transportation
             {
                 for (int j = 0; j < signature2.SignatureParts.Count; j++)
                 {
-                    double groundDistance = getEuclidianDistance(signature1.SignatureParts[i].SignatureCentroid, signature2.SignatureParts[j].SignatureCentroid);
-                    costMatrix[i, j] = groundDistance;
+                    costMatrix[i, j] = getEuclidianDistance(signature1.SignatureParts[i].SignatureCentroid, signature2.SignatureParts[j].SignatureCentroid);
                 }
             }
 

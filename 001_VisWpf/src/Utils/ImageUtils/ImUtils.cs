@@ -114,8 +114,7 @@ namespace VisWpf.Utils.ImageUtils
             }
 
             //Create Bitmap
-            BitmapSource image = BitmapSource.Create(Width, Height, 96, 96, PixelFormats.Bgr32, null, pixels, rawStride);
-            return image;
+            return BitmapSource.Create(Width, Height, 96, 96, pf, null, pixels, rawStride);
         }
 
 
@@ -133,8 +132,7 @@ namespace VisWpf.Utils.ImageUtils
 
                 try
                 {
-                    Byte[] tmpData = null;
-                    tmpData = client.DownloadData(uri);
+                    Byte[] tmpData = client.DownloadData(uri);
 
                     if (tmpData == null)
                         return null;

@@ -25,9 +25,9 @@ namespace VisWpf.Clustering.KdTree.Nodes
             }
 
             // An empty node divides by zero and yields NaN coordinates.
-            mean[0] /= (double)points.Count;
-            mean[1] /= (double)points.Count;
-            mean[2] /= (double)points.Count;
+            mean[0] /= points.Count;
+            mean[1] /= points.Count;
+            mean[2] /= points.Count;
 
             return mean;
         }

@@ -33,9 +33,9 @@ namespace VisWpf.Clustering.KdTree.Nodes
                 amountOfPointsPerCluster += ((WeightedPoint)points[i]).Weight;
             }
 
-            mean[0] /= (double)amountOfPointsPerCluster;
-            mean[1] /= (double)amountOfPointsPerCluster;
-            mean[2] /= (double)amountOfPointsPerCluster;
+            mean[0] /= amountOfPointsPerCluster;
+            mean[1] /= amountOfPointsPerCluster;
+            mean[2] /= amountOfPointsPerCluster;
 
             return mean;
         }
